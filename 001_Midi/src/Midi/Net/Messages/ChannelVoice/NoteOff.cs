@@ -1,0 +1,147 @@
+using System;
+using System.Globalization;
+using Midi.Net.Devices;
+
+namespace Midi.Net.Messages.ChannelVoice
+{
+    /// <summary>
+    /// Note off message. Channel is 0 to 15, note and velocity are 0 to 127, and out-of-range bits
+    /// are masked off.
+    /// </summary>
+    public struct NoteOff : IChannelVoice, IShortMessage, IMidiMessage, IEquatable<NoteOff>
+    {
+        internal const byte BaseValue = 0x80;
+
+        private byte channel;
+        private byte noteNumber;
+        private byte velocity;
+
+        public NoteOff(byte channel, MidiNote note, byte velocity)
+            : this(channel, (byte)note, velocity)
+        {
+
+        }
+
+        public NoteOff(byte channel, GeneralMidiLevel1PercussionKey percussionKey, byte velocity)
+            : this(channel, (byte)percussionKey, velocity)
+        {
+
+        }
+
+        public NoteOff(byte channel, byte noteNumber, byte velocity)
+        {
+            channel &= 0xF;
+            noteNumber &= 0x7F;
+            velocity &= 0x7F;
+            this.channel = (byte)channel;
+            this.noteNumber = (byte)noteNumber;
+            this.velocity = (byte)velocity;
+        }
+
+        /// <summary>
+        /// Unpacks the native format: status and channel in byte 0, note in byte 1, velocity in
+        /// byte 2. Only the low nibble of byte 0 is used.
+        /// </summary>
+        internal NoteOff(int data)
+            : this((byte)(data & 0xF), (byte)((data >> 8) & 0x7F), (byte)((data >> 16) & 0x7F))
+        {
+        }
+
+        public static bool operator ==(NoteOff first, NoteOff other)
+        {
+            return first.channel == other.channel && first.noteNumber == other.noteNumber && first.velocity == other.velocity;
+        }
+
+        public static bool operator !=(NoteOff first, NoteOff other)
+        {
+            return !(first == other);
+        }
+
+        public byte Channel
+        {
+            get { return this.channel; }
+        }
+
+        public GeneralMidiLevel1PercussionKey PercussionKey
+        {
+            get { return (GeneralMidiLevel1PercussionKey)this.noteNumber; }
+        }
+
+        MidiMessageGroupType IMidiMessage.MidiMessageGroupType
+        {
+            get { return MidiMessageGroupType.ChannelVoice; }
+        }
+
+        MidiMessageType IMidiMessage.MidiMessageType
+        {
+            get { return MidiMessageType.ShortMessage; }
+        }
+
+        public MidiNote Note
+        {
+            get { return (MidiNote)this.noteNumber; }
+        }
+
+        public byte NoteNumber
+        {
+            get { return this.noteNumber; }
+        }
+
+        MidiShortMessageType IShortMessage.ShortMessageType
+        {
+            get { return MidiShortMessageType.NoteOff; }
+        }
+
+        public byte Velocity
+        {
+            get { return this.velocity; }
+        }
+
+        public NoteOn AsNoteOn()
+        {
+            // Expresses the same note release as a note on with velocity zero. The original
+            // velocity is lost.
+            return new NoteOn(this.channel, this.noteNumber, 0);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is NoteOff && Equals((NoteOff)obj);
+        }
+
+        public bool Equals(NoteOff other)
+        {
+            return this.channel == other.channel && this.noteNumber == other.noteNumber && this.velocity == other.velocity;
+        }
+
+        public override int GetHashCode()
+        {
+            return ((IShortMessage)this).ToInt32();
+        }
+
+        byte[] IMidiMessage.ToByteArray()
+        {
+            return new[] { (byte)(BaseValue | this.channel), this.noteNumber, this.velocity };
+        }
+
+        int IShortMessage.ToInt32()
+        {
+            // For example, channel 2, note 60 and velocity 64 pack as 0x403C82.
+            return (int)(BaseValue | this.channel | (this.noteNumber << 8) | (this.velocity << 16));
+        }
+
+        public override string ToString()
+        {
+            // Channel index 9 is the General MIDI percussion channel, so the note is shown as a
+            // percussion key.
+            if (this.channel != 9)
+            {
+                return string.Format(CultureInfo.InvariantCulture, "Note Off - Channel: {0}, Note: {1}, Velocity: {2}", this.Channel, this.Note, this.Velocity);
+            }
+            else
+            {
+                return string.Format(CultureInfo.InvariantCulture, "Note Off - Channel: {0}, Key: {1}, Velocity: {2}", this.Channel, this.PercussionKey, this.Velocity);
+            }
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using Midi.Net.Interop;
+
+namespace Midi.Net.Messages.SystemRealTime
+{
+    /// <summary>
+    /// Has no fields, so every instance is equal to every other one and the hash is always 0xFC.
+    /// </summary>
+    public struct StopSequence
+        : ISystemRealTime
+    {
+        internal const byte StatusValue = 0xFC;
+
+        public static readonly StopSequence Instance = default(StopSequence);
+
+        /// <summary>
+        /// Always true, because the struct carries no state.
+        /// </summary>
+        public static bool operator ==(StopSequence first, StopSequence other)
+        {
+            return true;
+        }
+
+        public static bool operator !=(StopSequence first, StopSequence other)
+        {
+            return (first == other) == false;
+        }
+
+        MidiShortMessageType IShortMessage.ShortMessageType
+        {
+            get
+            {
+                return MidiShortMessageType.StopSequence;
+            }
+        }
+
+        MidiMessageGroupType IMidiMessage.MidiMessageGroupType
+        {
+            get
+            {
+                return MidiMessageGroupType.SystemRealTime;
+            }
+        }
+
+        MidiMessageType IMidiMessage.MidiMessageType
+        {
+            get
+            {
+                return MidiMessageType.ShortMessage;
+            }
+        }
+
+        public override bool Equals(object obj)
+        {
+            return (obj is StopSequence);
+        }
+
+        public override int GetHashCode()
+        {
+            // Every instance gives the same hash, which matches the equality that is always true.
+            return ((IShortMessage) this).ToInt32();
+        }
+
+        byte[] IMidiMessage.ToByteArray()
+        {
+            byte[] data = new byte[1];
+
+            data[0] = StatusValue;
+
+            return data;
+        }
+
+        /// <summary>
+        /// Only the status byte is set; the upper bytes stay zero because this message has no data
+        /// bytes.
+        /// </summary>
+        int IShortMessage.ToInt32()
+        {
+            return StatusValue;
+        }
+
+        public override string ToString()
+        {
+            return "Stop";
+        }
+    }
+}
