@@ -68,7 +68,7 @@ namespace Midi.Net.ConsoleTest
                 // types not listed in either switch fall through silently.
                 switch (message.MidiMessageType)
                 {
-                    case MidiMessageType.Short:
+                    case MidiMessageType.ShortMessage:
                         ShortMessageReceived((IShortMessage)message);
                         break;
                     case MidiMessageType.SystemExclusive:

@@ -25,9 +25,10 @@ namespace GalsaVio.Interop
         public const Int32 WT_EXECUTEDEFAULT = 0x00;
 
         /// <summary>
-        /// This is Int32.MaxValue and not -1, so it does not match the Win32 INVALID_HANDLE_VALUE.
+        /// Win32's INVALID_HANDLE_VALUE; as a completion event it makes a timer-queue delete wait
+        /// for a running callback.
         /// </summary>
-        public static readonly IntPtr INVALID_HANDLE_VALUE = new IntPtr(Int32.MaxValue);
+        public static readonly IntPtr INVALID_HANDLE_VALUE = new IntPtr(-1);
 
         #region Winmm
 

@@ -265,7 +265,7 @@ namespace Midi.Net.Devices
                                 // single SystemExclusive raised, and the cache is replaced with a
                                 // fresh list rather than cleared, so the array just passed out is
                                 // unaffected.
-                                if (cachedSysEx.Count > 2 && cachedSysEx[cachedSysEx.Count - 1] == MidiMessageHelpers.EndOfSystemExcusive)
+                                if (cachedSysEx.Count > 2 && cachedSysEx[cachedSysEx.Count - 1] == SystemExclusive.EndOfExclusive)
                                 {
                                     OnMidiMessageReceived(new MidiMessageReceivedEventArgs(new SystemExclusive(cachedSysEx.ToArray()), (int)dwParam2));
                                     cachedSysEx = new List<byte>(BufferSize);
