@@ -40,12 +40,8 @@ namespace Midi.Net {
 			}
 		}
 
-		/// <summary>
-		/// The object overload uses reference equality, unlike the typed overload and the
-		/// operators.
-		/// </summary>
 		public override bool Equals( object obj ) {
-			return base.Equals( obj );
+			return Equals( obj as MidiMessageEventArgs );
 		}
 
 		public bool Equals( MidiMessageEventArgs other ) {

@@ -226,10 +226,10 @@ namespace Midi.Net.Devices
                     if (isRecording)
                     {
                         var message = (int)dwParam1;
-                        // The low seven bits of the packed message are checked against
+                        // The status, the low byte of the packed message, is checked against
                         // IgnoredStatus. Any value found there drops the message before an event
                         // is raised.
-                        if (!MidiMessageHelpers.IgnoredStatus.Contains((byte)(message & 0x7F)))
+                        if (!MidiMessageHelpers.IgnoredStatus.Contains((byte)(message & 0xFF)))
                         {
                             OnMidiMessageReceived(new MidiMessageReceivedEventArgs(
                                                                  MidiMessageHelpers.ToShortMessage(message), (int)dwParam2));

@@ -34,9 +34,9 @@ namespace Midi.Net.Messages.ChannelVoice
         public MidiMode(byte channel, byte channels, MidiModeType mode)
         {
             this.channel = (byte) (channel & 0x0F);
-            // Masking with 0x10 keeps only bit 4, so the stored count is always either 0 or 16.
-            // For example, channels 4 becomes 0, which ToString shows as "Max".
-            this.channels = (byte) (channels & 0x10);
+            // The count keeps 4 bits, as in ControlChange.MonoModeOn; 0 means all channels, which
+            // ToString shows as "Max".
+            this.channels = (byte) (channels & 0x0F);
 
             if (Enum.IsDefined(typeof(MidiModeType), mode) == false)
             {
