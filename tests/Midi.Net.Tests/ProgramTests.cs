@@ -41,6 +41,11 @@ namespace Midi.Net.Tests
                 program.StandardInput.Write('x');
                 program.StandardInput.Flush();
                 Exited = program.WaitForExit(10000);
+                if (!Exited)
+                {
+                    program.Kill();
+                }
+                // Waits for the rest of the output too.
                 program.WaitForExit();
                 Output = Regex.Replace(text(), @"\x1B\[[0-9;?]*[A-Za-z]|\x1B[=>]|\r", "");
                 ExitCode = Exited ? program.ExitCode : -1;
