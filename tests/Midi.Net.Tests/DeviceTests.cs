@@ -21,8 +21,12 @@ namespace Midi.Net.Tests
             var loaded = new ManualResetEventSlim();
             MidiDeviceManager.Manager.Loaded += (sender, e) => loaded.Set();
             MidiDeviceManager.Manager.LoadAsync();
+            // Read while the load may still run: the read waits for it.
+            DevicesDuringLoad = MidiDeviceManager.Manager.Devices;
             LoadedRaised = loaded.Wait(TimeSpan.FromSeconds(10));
         }
+
+        public MidiDeviceCollection DevicesDuringLoad { get; }
 
         public bool LoadedRaised { get; }
     }
@@ -94,6 +98,7 @@ namespace Midi.Net.Tests
             var manager = MidiDeviceManager.Manager;
 
             Assert.True(devices.LoadedRaised);
+            Assert.Same(manager.Devices, devices.DevicesDuringLoad);
             Assert.Equal(new[] { "Stand-in Loopback 0", "Stand-in Loopback 1" }, manager.Inputs.Select(device => device.Name));
             Assert.Equal(new[] { "Stand-in Loopback 0", "Stand-in Loopback 1" }, manager.Outputs.Select(device => device.Name));
             Assert.Equal(new IMidiDevice[] { manager.Inputs[0], manager.Inputs[1], manager.Outputs[0], manager.Outputs[1] }, manager.Devices);

@@ -132,10 +132,10 @@ namespace GalsaVio.Timers
         /// </param>
         protected virtual void Dispose(Boolean disposing)
         {
-            // This stops the native event without calling timeEndPeriod, unlike Stop.
+            // Stop also calls timeEndPeriod when the timer was running.
             lock (locker)
             {
-                InternalStop();
+                Stop();
             }
         }
 
@@ -196,6 +196,11 @@ namespace GalsaVio.Timers
                     NativeMethods.timeBeginPeriod(MinimumPeriod) == NativeMethods.MMSYSERR_NOERROR)
                 {
                     InternalStart();
+                    // A timer that failed to start releases the period it just raised.
+                    if (!InternalIsRunning)
+                    {
+                        NativeMethods.timeEndPeriod(MinimumPeriod);
+                    }
                 }
 
                 // The return value reflects the actual state, so it is true both when the timer

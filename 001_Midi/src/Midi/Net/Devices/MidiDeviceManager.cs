@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using GalsaVio.Collections.Generic;
 using GalsaVio.Threading;
 using Midi.Net.Interop;
@@ -11,6 +12,7 @@ namespace Midi.Net.Devices
     {
         internal const string ErrorGettingErrorText = "Ironically, there was an error getting the error message!";
 
+        private readonly object loadLock = new object();
         private SimpleBackgroundWorker asyncLoader;
         private MidiDeviceManager.LoadedState loadedState;
         private MidiDeviceCollection devices;
@@ -27,8 +29,8 @@ namespace Midi.Net.Devices
         {
             get
             {
-                // Each collection loads on first access. Once loadedState leaves NotLoaded, Load
-                // does nothing, so a read during an async load can return null.
+                // Each collection loads on first access. A read during an async load waits for
+                // that load to finish.
                 if (devices == null)
                 {
                     Load();
@@ -73,7 +75,18 @@ namespace Midi.Net.Devices
 
         private void AsyncLoaderDoWork(object sender, EventArgs e)
         {
-            this.DoLoad();
+            try
+            {
+                this.DoLoad();
+            }
+            finally
+            {
+                lock (loadLock)
+                {
+                    this.loadedState = LoadedState.Loaded;
+                    Monitor.PulseAll(loadLock);
+                }
+            }
         }
 
         public void CloseAll()
@@ -98,23 +111,33 @@ namespace Midi.Net.Devices
 
         public void Load()
         {
-            if (loadedState == LoadedState.NotLoaded)
+            lock (loadLock)
             {
-                this.loadedState = LoadedState.Loading;
-                DoLoad();
-                OnLoaded(EventArgs.Empty);
+                if (loadedState == LoadedState.NotLoaded)
+                {
+                    this.loadedState = LoadedState.Loading;
+                    DoLoad();
+                    OnLoaded(EventArgs.Empty);
+                }
+                while (loadedState == LoadedState.Loading && asyncLoader != null)
+                {
+                    Monitor.Wait(loadLock);
+                }
             }
         }
 
         public void LoadAsync()
         {
-            if (loadedState == LoadedState.NotLoaded)
+            lock (loadLock)
             {
-                this.loadedState = LoadedState.Loading;
-                this.asyncLoader = new SimpleBackgroundWorker();
-                this.asyncLoader.Completed += new EventHandler<SimpleBackgroundWorkerCompletedEventArgs>(this.AsyncLoaderCompleted);
-                this.asyncLoader.DoWork += new EventHandler(this.AsyncLoaderDoWork);
-                this.asyncLoader.StartAsync();
+                if (loadedState == LoadedState.NotLoaded)
+                {
+                    this.loadedState = LoadedState.Loading;
+                    this.asyncLoader = new SimpleBackgroundWorker();
+                    this.asyncLoader.Completed += new EventHandler<SimpleBackgroundWorkerCompletedEventArgs>(this.AsyncLoaderCompleted);
+                    this.asyncLoader.DoWork += new EventHandler(this.AsyncLoaderDoWork);
+                    this.asyncLoader.StartAsync();
+                }
             }
         }
 

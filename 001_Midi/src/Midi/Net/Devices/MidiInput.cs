@@ -242,83 +242,87 @@ namespace Midi.Net.Devices
 
                 case NativeMethods.MIM_LONGDATA:
                 case NativeMethods.MIM_LONGERROR:
-                    MidiBuffer buffer = null;
-                    foreach (var x in buffers)
+                    // Record and Dispose change the buffers under handleLock too.
+                    lock (handleLock)
                     {
-                        // Relies on MidiBuffer's comparison with an IntPtr to match the header
-                        // address that winmm returns in dwParam1.
-                        if (x == dwParam1)
+                        MidiBuffer buffer = null;
+                        foreach (var x in buffers)
                         {
-                            buffer = x;
-                        }
-                    }
-                    if (buffer != null)
-                    {
-                        if (wMsg == NativeMethods.MIM_LONGDATA)
-                        {
-                            var data = buffer.GetData();
-                            if (data.Length > 0)
+                            // Relies on MidiBuffer's comparison with an IntPtr to match the header
+                            // address that winmm returns in dwParam1.
+                            if (x == dwParam1)
                             {
-                                cachedSysEx.AddRange(data);
-                                // System exclusive data can span several buffers, so bytes
-                                // accumulate until the last byte is the end marker. Only then is a
-                                // single SystemExclusive raised, and the cache is replaced with a
-                                // fresh list rather than cleared, so the array just passed out is
-                                // unaffected.
-                                if (cachedSysEx.Count > 2 && cachedSysEx[cachedSysEx.Count - 1] == SystemExclusive.EndOfExclusive)
-                                {
-                                    OnMidiMessageReceived(new MidiMessageReceivedEventArgs(new SystemExclusive(cachedSysEx.ToArray()), (int)dwParam2));
-                                    cachedSysEx = new List<byte>(BufferSize);
-                                }
+                                buffer = x;
                             }
                         }
-                        // A returned buffer must be unprepared before it is freed. If unprepare
-                        // fails, the buffer stays in the list and its memory is kept.
-                        var result = NativeMethods.midiInUnprepareHeader(handle, dwParam1, MIDIHDR.Size);
-                        if (result == NativeMethods.MMSYSERR_NOERROR)
+                        if (buffer != null)
                         {
-                            buffers.Remove(buffer);
-                            buffer.Free();
-                        }
-                    }
-
-                    // Every returned buffer is replaced while recording, which keeps the device
-                    // supplied. During a reset or a pending close none are added, so the count can
-                    // fall to zero.
-                    if (!(closeOnNoBuffer || isResetting))
-                    {
-                        var replacement = new MidiBuffer(BufferSize);
-                        var address = replacement.Address;
-                        if (NativeMethods.midiInPrepareHeader(handle, address, MIDIHDR.Size) == NativeMethods.MMSYSERR_NOERROR)
-                        {
-                            if (NativeMethods.midiInAddBuffer(handle, address, MIDIHDR.Size) == NativeMethods.MMSYSERR_NOERROR)
+                            if (wMsg == NativeMethods.MIM_LONGDATA)
                             {
-                                buffers.Add(replacement);
+                                var data = buffer.GetData();
+                                if (data.Length > 0)
+                                {
+                                    cachedSysEx.AddRange(data);
+                                    // System exclusive data can span several buffers, so bytes
+                                    // accumulate until the last byte is the end marker. Only then is a
+                                    // single SystemExclusive raised, and the cache is replaced with a
+                                    // fresh list rather than cleared, so the array just passed out is
+                                    // unaffected.
+                                    if (cachedSysEx.Count > 2 && cachedSysEx[cachedSysEx.Count - 1] == SystemExclusive.EndOfExclusive)
+                                    {
+                                        OnMidiMessageReceived(new MidiMessageReceivedEventArgs(new SystemExclusive(cachedSysEx.ToArray()), (int)dwParam2));
+                                        cachedSysEx = new List<byte>(BufferSize);
+                                    }
+                                }
+                            }
+                            // A returned buffer must be unprepared before it is freed. If unprepare
+                            // fails, the buffer stays in the list and its memory is kept.
+                            var result = NativeMethods.midiInUnprepareHeader(handle, dwParam1, MIDIHDR.Size);
+                            if (result == NativeMethods.MMSYSERR_NOERROR)
+                            {
+                                buffers.Remove(buffer);
+                                buffer.Free();
+                            }
+                        }
+
+                        // Every returned buffer is replaced while recording, which keeps the device
+                        // supplied. During a reset or a pending close none are added, so the count can
+                        // fall to zero.
+                        if (!(closeOnNoBuffer || isResetting))
+                        {
+                            var replacement = new MidiBuffer(BufferSize);
+                            var address = replacement.Address;
+                            if (NativeMethods.midiInPrepareHeader(handle, address, MIDIHDR.Size) == NativeMethods.MMSYSERR_NOERROR)
+                            {
+                                if (NativeMethods.midiInAddBuffer(handle, address, MIDIHDR.Size) == NativeMethods.MMSYSERR_NOERROR)
+                                {
+                                    buffers.Add(replacement);
+                                }
+                                else
+                                {
+                                    replacement.Free();
+                                }
                             }
                             else
                             {
                                 replacement.Free();
                             }
                         }
-                        else
-                        {
-                            replacement.Free();
-                        }
-                    }
 
-                    // Zero buffers means that after a reset, every buffer has come back. A partial
-                    // system exclusive message is discarded, and a deferred close from Dispose
-                    // happens here.
-                    if (buffers.Count == 0)
-                    {
-                        isResetting = false;
-                        if (cachedSysEx.Count > 0)
+                        // Zero buffers means that after a reset, every buffer has come back. A partial
+                        // system exclusive message is discarded, and a deferred close from Dispose
+                        // happens here.
+                        if (buffers.Count == 0)
                         {
-                            cachedSysEx = new List<byte>(BufferSize);
-                        }
-                        if (closeOnNoBuffer)
-                        {
-                            InternalClose();
+                            isResetting = false;
+                            if (cachedSysEx.Count > 0)
+                            {
+                                cachedSysEx = new List<byte>(BufferSize);
+                            }
+                            if (closeOnNoBuffer)
+                            {
+                                InternalClose();
+                            }
                         }
                     }
 

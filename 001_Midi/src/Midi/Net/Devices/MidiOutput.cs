@@ -464,9 +464,9 @@ namespace Midi.Net.Devices {
 
 									case MidiMessageType.SystemExclusive:
 										buffer = new MidiBuffer( (Midi.Net.Messages.SystemCommon.SystemExclusive)message );
-										// The buffer is added before the header is prepared and
-										// stays in the list even if preparation or sending fails;
-										// it is removed only by the callback.
+										// The buffer is added before the header is prepared; the
+										// callback removes it once sent, and a failed preparation
+										// or send removes it here.
 										buffers.Add( buffer );
 										nativeHeader = buffer.Address;
 										
@@ -476,6 +476,13 @@ namespace Midi.Net.Devices {
 											if( nativeResult == 0 ) {
 												managedResult = true;
 											}
+											else {
+												NativeMethods.midiOutUnprepareHeader( handle, nativeHeader, MIDIHDR.Size );
+											}
+										}
+										if( nativeResult != 0 ) {
+											buffers.Remove( buffer );
+											buffer.Free( );
 										}
 										
 										break;
@@ -537,8 +544,7 @@ namespace Midi.Net.Devices {
 		#region Delegates
 
 		/// <summary>
-		/// Runs on a driver thread without taking handleLock, so it touches buffers and handle
-		/// concurrently with the locked methods.
+		/// Runs on a driver thread, and takes handleLock before it touches buffers and handle.
 		/// </summary>
 		private void Callback( IntPtr hmo, int wMsg, IntPtr dwInstance, IntPtr dwParam1, IntPtr dwParam2 ) {
 			const int outputDone = 0x3C9;
@@ -550,25 +556,27 @@ namespace Midi.Net.Devices {
 				case outputDone:
 					// dwParam1 is the header of the finished system-exclusive message; it must be
 					// unprepared before its memory is freed.
-					nativeResult = NativeMethods.midiOutUnprepareHeader( handle, dwParam1, MIDIHDR.Size );
-					if( nativeResult == 0 ) {
-						for( i = 0; i < buffers.Count; i++ ) {
-							buffer = buffers[ i ];
-							// Compares the buffer with the native header pointer through
-							// MidiBuffer's own comparison.
-							if( buffer == dwParam1 ) {
-								buffer.Free( );
-								buffers.RemoveAt( i );
+					lock( handleLock ) {
+						nativeResult = NativeMethods.midiOutUnprepareHeader( handle, dwParam1, MIDIHDR.Size );
+						if( nativeResult == 0 ) {
+							for( i = 0; i < buffers.Count; i++ ) {
+								buffer = buffers[ i ];
+								// Compares the buffer with the native header pointer through
+								// MidiBuffer's own comparison.
+								if( buffer == dwParam1 ) {
+									buffer.Free( );
+									buffers.RemoveAt( i );
 								
-								break;
+									break;
+								}
 							}
-						}
 						
-						// This completes the close that Dispose deferred while buffers were
-						// outstanding.
-						if( buffers.Count == 0 ) {
-							if( closeOnNoBuffer ) {
-								InternalClose( );
+							// This completes the close that Dispose deferred while buffers were
+							// outstanding.
+							if( buffers.Count == 0 ) {
+								if( closeOnNoBuffer ) {
+									InternalClose( );
+								}
 							}
 						}
 					}
