@@ -39,11 +39,13 @@ namespace Midi.Net.ConsoleTest
 
             if(MidiDeviceManager.Manager.Outputs.Count > outputNumber)
             {
-                // Program change, bank select and General MIDI on are sent in this order on
-                // channel 0; each send also raises MidiMessageSent and is logged.
-                MidiDeviceManager.Manager.Outputs[outputNumber].Send(new ProgramChange(0, GeneralMidiLevel1Instrument.AcousticPiano));
-                MidiDeviceManager.Manager.Outputs[outputNumber].Send(HighResolutionController.BankSelect(0, 0));
+                // General MIDI on, bank select and program change are sent in this order on
+                // channel 0, since General MIDI on resets the program and a bank select takes
+                // effect at the next program change; each send also raises MidiMessageSent and is
+                // logged.
                 MidiDeviceManager.Manager.Outputs[outputNumber].Send(SystemExclusive.GeneralMidiOn);
+                MidiDeviceManager.Manager.Outputs[outputNumber].Send(HighResolutionController.BankSelect(0, 0));
+                MidiDeviceManager.Manager.Outputs[outputNumber].Send(new ProgramChange(0, GeneralMidiLevel1Instrument.AcousticPiano));
             }
         }
 

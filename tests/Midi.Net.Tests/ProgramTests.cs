@@ -37,7 +37,7 @@ namespace Midi.Net.Tests
                 program.OutputDataReceived += (sender, e) => { lock (output) { output.AppendLine(e.Data); } };
                 program.BeginOutputReadLine();
                 Func<string> text = () => { lock (output) { return output.ToString(); } };
-                KeyWaited = Wait.For(() => text().Contains("<- Timestamp") && text().Contains("F0 7E 7F 09 02 F7") && text().Contains("-> Message=F0 7E 7F 09 01 F7"));
+                KeyWaited = Wait.For(() => text().Contains("<- Timestamp") && text().Contains("F0 7E 7F 09 02 F7") && text().Contains("-> Message=Program Change"));
                 program.StandardInput.Write('x');
                 program.StandardInput.Flush();
                 Exited = program.WaitForExit(10000);
@@ -104,10 +104,10 @@ namespace Midi.Net.Tests
         {
             var messages = new[]
             {
-                "Message=Program Change - Channel: 0, Instrument: AcousticPiano",
+                "Message=F0 7E 7F 09 01 F7",
                 "Message=Control Change - Channel: 0, Control Function: BankSelectCourse, Controller Value: 0",
                 "Message=Control Change - Channel: 0, Control Function: BankSelectFine, Controller Value: 0",
-                "Message=F0 7E 7F 09 01 F7"
+                "Message=Program Change - Channel: 0, Instrument: AcousticPiano"
             };
 
             Assert.Equal(messages.Select(message => "MIDI Output 1: Stand-in Loopback 1 -> " + message), run.Lines("MIDI Output"));
