@@ -46,7 +46,7 @@ namespace GalsaVio.Timers
             if (this.queueHandle != IntPtr.Zero)
             {
                 if (NativeMethods.CreateTimerQueueTimer(out this.timerHandle, this.queueHandle, this.callback, IntPtr.Zero, this.Period,
-                    this.Period, 0) == 0)
+                    this.Period, NativeMethods.WT_EXECUTEDEFAULT) == 0)
                 {
                     // If the timer cannot be created, the new queue is deleted, but the queue
                     // handle field is not cleared.

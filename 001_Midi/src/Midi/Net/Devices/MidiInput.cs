@@ -20,9 +20,9 @@ namespace Midi.Net.Devices
         private const int BufferSize = 1024;
         private const int NumberOfBuffers = 8;
         /// <summary>
-        /// Opaque flag value passed unchanged to midiInOpen.
+        /// The flags passed to midiInOpen: call the callback delegate, and also send MIM_MOREDATA.
         /// </summary>
-        private const int OpenFlags = 0x30020;
+        private const int OpenFlags = NativeMethods.CALLBACK_FUNCTION | NativeMethods.MIDI_IO_STATUS;
 
         private readonly object handleLock = new object();
         private readonly object recordingLock = new object();
@@ -418,8 +418,8 @@ namespace Midi.Net.Devices
 
         public static string GetErrorText(int nativeResult)
         {
-            var sb = new StringBuilder(256);
-            if (NativeMethods.midiInGetErrorText(nativeResult, sb, 256) == NativeMethods.MMSYSERR_NOERROR)
+            var sb = new StringBuilder(NativeMethods.MAXERRORLENGTH);
+            if (NativeMethods.midiInGetErrorText(nativeResult, sb, NativeMethods.MAXERRORLENGTH) == NativeMethods.MMSYSERR_NOERROR)
             {
                 return sb.ToString();
             }
@@ -580,8 +580,8 @@ namespace Midi.Net.Devices
                                 {
                                     var buffer = new MidiBuffer(BufferSize);
                                     var address = buffer.Address;
-                                    var isPreparded = NativeMethods.midiInPrepareHeader(handle, address, MIDIHDR.Size);
-                                    if (isPreparded == NativeMethods.MMSYSERR_NOERROR)
+                                    var prepareResult = NativeMethods.midiInPrepareHeader(handle, address, MIDIHDR.Size);
+                                    if (prepareResult == NativeMethods.MMSYSERR_NOERROR)
                                     {
                                         if (NativeMethods.midiInAddBuffer(handle, address, MIDIHDR.Size) ==
                                             NativeMethods.MMSYSERR_NOERROR)

@@ -21,7 +21,7 @@ namespace Midi.Net.Devices {
 			// If the capability query fails, the descriptive fields stay at their defaults and the
 			// object is still usable by id.
 			nativeResult = NativeMethods.midiOutGetDevCaps( id, out nativeCapabilities, MIDIOUTCAPS.Size );
-			if( nativeResult == 0 ) {
+			if( nativeResult == NativeMethods.MMSYSERR_NOERROR ) {
 				channelMask = nativeCapabilities.ChannelMask;
 				driverVersion = nativeCapabilities.DriverVersion;
 				manufacturerId = nativeCapabilities.ManufacturerId;
@@ -290,14 +290,13 @@ namespace Midi.Net.Devices {
 		}
 
 		public static string GetErrorText( int nativeResult ) {
-			const int nativeStringLength = 256;
 			int nativeError;
 			string managedResult;
-			var nativeResultString = new System.Text.StringBuilder( nativeStringLength );
+			var nativeResultString = new System.Text.StringBuilder( NativeMethods.MAXERRORLENGTH );
 
-			nativeError = NativeMethods.midiOutGetErrorText( nativeResult, nativeResultString, nativeStringLength );
+			nativeError = NativeMethods.midiOutGetErrorText( nativeResult, nativeResultString, NativeMethods.MAXERRORLENGTH );
 			// A failed lookup yields a fixed message rather than null.
-			managedResult = nativeError == 0 ? nativeResultString.ToString( ) : "Ironically, there was an error getting the error message!";
+			managedResult = nativeError == NativeMethods.MMSYSERR_NOERROR ? nativeResultString.ToString( ) : MidiDeviceManager.ErrorGettingErrorText;
 
 			return managedResult;
 		}
@@ -318,7 +317,7 @@ namespace Midi.Net.Devices {
 				// Asking for the volume opens the device if it is not already open.
 				if( InternalOpen( ) ) {
 					nativeResult = NativeMethods.midiOutGetVolume( handle, out nativeVolume );
-					if( nativeResult == 0 ) {
+					if( nativeResult == NativeMethods.MMSYSERR_NOERROR ) {
 						volume = new MidiOutputVolume( nativeVolume );
 					}
 				}
@@ -333,7 +332,7 @@ namespace Midi.Net.Devices {
 			int nativeResult;
 
 			nativeResult = NativeMethods.midiOutClose( handle );
-			if( nativeResult == 0 ) {
+			if( nativeResult == NativeMethods.MMSYSERR_NOERROR ) {
 				// The handle and the deferred-close flag are cleared only on success, so a failed
 				// close leaves the device reported as open.
 				handle = IntPtr.Zero;
@@ -347,7 +346,6 @@ namespace Midi.Net.Devices {
 			return handle != IntPtr.Zero;
 		}
 		private bool InternalOpen( ) {
-			const int callbackWindow = 0x00030000;
 			int nativeResult;
 			bool managedResult = false;
 			
@@ -358,10 +356,10 @@ namespace Midi.Net.Devices {
 			}
 			
 			if( !InternalGetIsOpen( ) ) {
-				// The open call passes the callback delegate and the 0x00030000 flag with a null
+				// The open call passes the callback delegate and CALLBACK_FUNCTION with a null
 				// instance value, so output-done notices reach Callback.
-				nativeResult = NativeMethods.midiOutOpen( out handle, id, callback, IntPtr.Zero, callbackWindow );
-				if( nativeResult == 0 ) {
+				nativeResult = NativeMethods.midiOutOpen( out handle, id, callback, IntPtr.Zero, NativeMethods.CALLBACK_FUNCTION );
+				if( nativeResult == NativeMethods.MMSYSERR_NOERROR ) {
 					closeOnNoBuffer = false;
 
 					OnOpened( EventArgs.Empty );
@@ -381,7 +379,7 @@ namespace Midi.Net.Devices {
 			bool managedResult = false;
 
 			nativeResult = NativeMethods.midiOutReset( handle );
-			if( nativeResult == 0 ) {
+			if( nativeResult == NativeMethods.MMSYSERR_NOERROR ) {
 				OnStopped( EventArgs.Empty );
 
 				managedResult = true;
@@ -456,7 +454,7 @@ namespace Midi.Net.Devices {
 								switch( message.MidiMessageType ) {
 									case MidiMessageType.ShortMessage:
 										nativeResult = NativeMethods.midiOutShortMsg( handle, ( (IShortMessage)message ).ToInt32( ) );
-										if( nativeResult == 0 ) {
+										if( nativeResult == NativeMethods.MMSYSERR_NOERROR ) {
 											managedResult = true;
 										}
 										
@@ -471,16 +469,16 @@ namespace Midi.Net.Devices {
 										nativeHeader = buffer.Address;
 										
 										nativeResult = NativeMethods.midiOutPrepareHeader( handle, nativeHeader, MIDIHDR.Size );
-										if( nativeResult == 0 ) {
+										if( nativeResult == NativeMethods.MMSYSERR_NOERROR ) {
 											nativeResult = NativeMethods.midiOutLongMsg( handle, nativeHeader, MIDIHDR.Size );
-											if( nativeResult == 0 ) {
+											if( nativeResult == NativeMethods.MMSYSERR_NOERROR ) {
 												managedResult = true;
 											}
 											else {
 												NativeMethods.midiOutUnprepareHeader( handle, nativeHeader, MIDIHDR.Size );
 											}
 										}
-										if( nativeResult != 0 ) {
+										if( nativeResult != NativeMethods.MMSYSERR_NOERROR ) {
 											buffers.Remove( buffer );
 											buffer.Free( );
 										}
@@ -506,7 +504,7 @@ namespace Midi.Net.Devices {
 				if( InternalOpen( ) ) {
 					// The cached volume is updated only after the driver accepts the new value.
 					nativeResult = NativeMethods.midiOutSetVolume( handle, newVolume.Volume );
-					if( nativeResult == 0 ) {
+					if( nativeResult == NativeMethods.MMSYSERR_NOERROR ) {
 						volume = newVolume;
 
 						managedResult = true;
@@ -547,18 +545,17 @@ namespace Midi.Net.Devices {
 		/// Runs on a driver thread, and takes handleLock before it touches buffers and handle.
 		/// </summary>
 		private void Callback( IntPtr hmo, int wMsg, IntPtr dwInstance, IntPtr dwParam1, IntPtr dwParam2 ) {
-			const int outputDone = 0x3C9;
 			int i;
 			int nativeResult;
 			MidiBuffer buffer;
 
 			switch( wMsg ) {
-				case outputDone:
+				case NativeMethods.MOM_DONE:
 					// dwParam1 is the header of the finished system-exclusive message; it must be
 					// unprepared before its memory is freed.
 					lock( handleLock ) {
 						nativeResult = NativeMethods.midiOutUnprepareHeader( handle, dwParam1, MIDIHDR.Size );
-						if( nativeResult == 0 ) {
+						if( nativeResult == NativeMethods.MMSYSERR_NOERROR ) {
 							for( i = 0; i < buffers.Count; i++ ) {
 								buffer = buffers[ i ];
 								// Compares the buffer with the native header pointer through

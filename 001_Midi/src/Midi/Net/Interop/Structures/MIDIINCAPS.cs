@@ -12,7 +12,7 @@ namespace Midi.Net.Interop.Structures
         private short wMid;
         private short wPid;
         private int vDriverVersion;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst=32)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst=NativeMethods.MAXPNAMELEN)]
         private string szPname;
         private int dwSupport;
 

@@ -16,7 +16,7 @@ namespace Midi.Net.Interop.Structures
         /// <summary>
         /// A fixed 32-character inline buffer, matching the native name field.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = NativeMethods.MAXPNAMELEN)]
         private string szPname;
         private short wTechnology;
         private short wVoices;
