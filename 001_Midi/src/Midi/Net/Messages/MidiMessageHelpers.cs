@@ -33,11 +33,11 @@ namespace Midi.Net.Messages
                 0,
                 MidpointRounding.AwayFromZero);
 
-            if ((int) note < (int) MidiNote.CSub1)
+            if (note < MidiNote.CSub1)
             {
                 note = MidiNote.CSub1;
             }
-            else if ((int) note > (int) MidiNote.G9)
+            else if (note > MidiNote.G9)
             {
                 note = MidiNote.G9;
 

@@ -174,11 +174,11 @@ namespace Midi.Net.Messages.ChannelVoice
         public override int GetHashCode()
         {
             return
-                (int)channel |
-                ((int)controllerNumberCourse << 4) |
-                ((int)controllerValueCourse << 11) |
-                ((int)controllerNumberFine << 18) |
-                ((int)controllerValueFine << 25);
+                channel |
+                (controllerNumberCourse << 4) |
+                (controllerValueCourse << 11) |
+                (controllerNumberFine << 18) |
+                (controllerValueFine << 25);
         }
 
         /// <summary>

@@ -158,11 +158,11 @@ namespace Midi.Net.Messages.ChannelVoice
             // The hash has the same packing as RPN, so an NRPN and an RPN with equal fields hash
             // alike.
             return
-                (int)channel |
-                ((int)numberCourse << 4) |
-                ((int)valueCourse << 11) |
-                ((int)numberFine << 18) |
-                ((int)valueFine << 25);
+                channel |
+                (numberCourse << 4) |
+                (valueCourse << 11) |
+                (numberFine << 18) |
+                (valueFine << 25);
         }
     }
 }

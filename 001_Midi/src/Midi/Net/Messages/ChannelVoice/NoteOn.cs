@@ -33,9 +33,9 @@ namespace Midi.Net.Messages.ChannelVoice
             channel &= 0xF;
             noteNumber &= 0x7F;
             velocity &= 0x7F;
-            this.channel = (byte)channel;
-            this.noteNumber = (byte)noteNumber;
-            this.velocity = (byte)velocity;
+            this.channel = channel;
+            this.noteNumber = noteNumber;
+            this.velocity = velocity;
         }
 
         /// <summary>
@@ -120,14 +120,14 @@ namespace Midi.Net.Messages.ChannelVoice
         int IShortMessage.ToInt32()
         {
             // For example, channel 2, note 60 and velocity 64 pack as 0x403C92.
-            return (int)(BaseValue | this.channel | (this.noteNumber << 8) | (this.velocity << 16));
+            return BaseValue | this.channel | (this.noteNumber << 8) | (this.velocity << 16);
         }
 
         public override string ToString()
         {
             // Channel index 9 is the General MIDI percussion channel, so the note is shown as a
             // percussion key.
-            if (this.channel != 9)
+            if (this.channel != MidiMessageConstants.DefaultPercussionChannel)
             {
                 return string.Format(CultureInfo.InvariantCulture, "Note On - Channel: {0}, Note: {1}, Velocity: {2}", this.Channel, this.Note, this.Velocity);
             }

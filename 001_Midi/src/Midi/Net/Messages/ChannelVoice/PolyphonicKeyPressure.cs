@@ -196,16 +196,14 @@ namespace Midi.Net.Messages.ChannelVoice
         {
             // Builds the packed form that the internal int constructor reads back. For example,
             // channel 2, note 60, pressure 100 gives 0x643CA2.
-            int data = BaseValue | channel |
+            return BaseValue | channel |
                 noteNumber << 8 | pressure << 16;
-
-            return data;
         }
 
         public override string ToString()
         {
             // Channel index 9 is the percussion channel, so the note is shown as a percussion key.
-            if (channel != 9)
+            if (channel != MidiMessageConstants.DefaultPercussionChannel)
             {
                 return string.Format(CultureInfo.InvariantCulture,
                     "Polyphonic Key Pressure - Channel: {0}, Note: {1}, Pressure: {2}",

@@ -191,11 +191,11 @@ namespace Midi.Net.Messages.ChannelVoice
         public override int GetHashCode()
         {
             return
-                (int)channel |
-                ((int)numberCourse << 4) |
-                ((int)valueCourse << 11) |
-                ((int)numberFine << 18) |
-                ((int)valueFine << 25);
+                channel |
+                (numberCourse << 4) |
+                (valueCourse << 11) |
+                (numberFine << 18) |
+                (valueFine << 25);
         }
 
         public static RPN PitchBendSensitivity(byte channel, short value)

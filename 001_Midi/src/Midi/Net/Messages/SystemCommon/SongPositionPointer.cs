@@ -71,12 +71,11 @@ namespace Midi.Net.Messages.SystemCommon
         {
             // The packed form places the status in byte 0, lsb in byte 1 and msb in byte 2. The
             // status byte is ignored here.
-            var result = new SongPositionPointer
+            return new SongPositionPointer
             {
                 lsb = (byte)((data >> 8) & 0x7F),
                 msb = (byte)((data >> 16) & 0x7F)
             };
-            return result;
         }
 
         public override int GetHashCode()
@@ -92,7 +91,7 @@ namespace Midi.Net.Messages.SystemCommon
 
         int IShortMessage.ToInt32()
         {
-            return (int)(StatusValue | (lsb << 8) | (msb << 16));
+            return StatusValue | (lsb << 8) | (msb << 16);
         }
 
         public override string ToString()

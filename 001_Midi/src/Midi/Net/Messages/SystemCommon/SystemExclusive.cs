@@ -183,8 +183,7 @@ namespace Midi.Net.Messages.SystemCommon
             // Each byte takes 3 characters counting its separator, one newline goes between each
             // pair of lines, and one less separator is needed per line. This only sets the
             // starting size of the builder.
-            int capacity = (total * 3) + (Environment.NewLine.Length * (totallines - 1)) -
-                (((totallines - 1) + 1));
+            int capacity = (total * 3) + (Environment.NewLine.Length * (totallines - 1)) - totallines;
 
             StringBuilder builder = new StringBuilder(capacity);
 
