@@ -64,8 +64,6 @@ namespace Midi.Net.ConsoleTest
             // the raw event is still logged above.
             if (message != null)
             {
-                byte[] data = message.ToByteArray();
-
                 // A message is dispatched twice, once by its encoding type and once by its group;
                 // types not listed in either switch fall through silently.
                 switch (message.MidiMessageType)
